@@ -216,6 +216,16 @@ namespace FFDB
             }
             return dtSonuÇ;
         }
+        public static bool CreateTable(string tblName, string dbName, string fields)
+        {
+            if (File.Exists(Application.StartupPath + @"\" + dbName + @"\" +
+                tblName + ".fdb"))
+                return false;
+
+            File.WriteAllText(Application.StartupPath + @"\" + dbName + @"\" +
+                tblName + ".fdb", "├" + fields.Replace(',', '│') + "┤");
+            return true;
+        }
         public static bool DropTable(string tblName, string dbName)
         {
             if (!File.Exists(Application.StartupPath + @"\" + dbName + @"\" +
@@ -274,6 +284,53 @@ namespace FFDB
             File.Delete(Application.StartupPath + @"\" + dbName + @"\" +
                 tblName + ".tmp");
             return true;
+        }
+        public static bool InsertRecord(string tblName, string dbName, string values, string fields)
+        {
+            string path = Application.StartupPath + @"\" + dbName + @"\" + tblName + ".fdb";
+            if (!File.Exists(path))
+                return false;
+
+            string[] header = File.ReadAllLines(path)[0].Split(new char[] { '├', '┤', '│' },
+                StringSplitOptions.RemoveEmptyEntries);
+            File.AppendAllText(path, Environment.NewLine + BuildRecord(header, values, fields, null));
+            return true;
+        }
+        public static bool UpdateRecord(string tblName, string dbName, string values, string fields, string cField, string cValue)
+        {
+            string path = Application.StartupPath + @"\" + dbName + @"\" + tblName;
+            if (!File.Exists(path + ".fdb"))
+                return false;
+
+            string[] lines = File.ReadAllLines(path + ".fdb");
+            string[] header = lines[0].Split(new char[] { '├', '┤', '│' },
+                StringSplitOptions.RemoveEmptyEntries);
+            int fieldIndex = Array.IndexOf(header, cField);
+            for (int i = 1; i < lines.Length; i++)
+            {
+                string[] fieldValues = lines[i].Split(new char[] { '└', '┘', '│' },
+                    StringSplitOptions.RemoveEmptyEntries);
+                if (cField == null || fieldValues[fieldIndex].Trim() == cValue.Trim())
+                    lines[i] = BuildRecord(header, values, fields, fieldValues);
+            }
+            File.WriteAllText(path + ".tmp", string.Join(Environment.NewLine, lines));
+            File.Copy(path + ".tmp", path + ".fdb", true);
+            File.Delete(path + ".tmp");
+            return true;
+        }
+        // values: the non-empty pieces, one for each of fields (or of header when fields is null);
+        // a header field with no value keeps its old one, or gets ■ in a new record.
+        static string BuildRecord(string[] header, string values, string fields, string[] oldValues)
+        {
+            string[] valueArray = values.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+            string[] names = fields == null ? header : fields.Split(',');
+            string[] record = new string[header.Length];
+            for (int i = 0; i < header.Length; i++)
+            {
+                int v = Array.IndexOf(names, header[i]);
+                record[i] = v > -1 ? valueArray[v] : oldValues == null ? "■" : oldValues[i];
+            }
+            return "└" + string.Join("│", record) + "┘";
         }
         public static DataTable SelectRecord(string tblName, string dbName)
         {
