@@ -51,7 +51,7 @@ namespace FFDB
                 case "DELETE":
                     if (commands.Length >= 5)
                     {
-                        string[] target = commands[4].Split('=');
+                        string[] target = query.Substring(query.LastIndexOf("WHERE") + 6).Split('=');
                         SonuÇ = DeleteRecord(commands[2], DataBase, target[0], target[1]);
                     }
                     else
@@ -75,14 +75,14 @@ namespace FFDB
                     {
                         if (commands[4] == "VALUES")
                         {
-                            string[] uTarget = commands[7].Split('=');
+                            string[] uTarget = query.Substring(query.LastIndexOf("WHERE") + 6).Split('=');
                             string[] uFields = commands[3].Split(new char[] { '(', ',', ')' }, StringSplitOptions.RemoveEmptyEntries);
                             SonuÇ = UpdateRecord(commands[1], DataBase, StringArrayToString(uValues),
                                 StringArrayToString(uFields), uTarget[0], uTarget[1]);
                         }
                         else
                         {
-                            string[] uTarget = commands[6].Split('=');
+                            string[] uTarget = query.Substring(query.LastIndexOf("WHERE") + 6).Split('=');
                             SonuÇ = UpdateRecord(commands[1], DataBase, StringArrayToString(uValues),
                                 null, uTarget[0], uTarget[1]);
                         }
@@ -131,7 +131,7 @@ namespace FFDB
             string[] rawCommands = unmodifiedQuery.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
             DataTable dtSonuÇ = SelectRecord(rawCommands[3], dbName);
             DataView dvSonuÇ = new DataView(dtSonuÇ);
-            if (rawCommands.Length == 6)
+            if (rawCommands.Length >= 6)
             {
                 dvSonuÇ.RowFilter = unmodifiedQuery.Substring(unmodifiedQuery.LastIndexOf("WHERE") + 6);
                 dtSonuÇ = dvSonuÇ.ToTable();
@@ -155,6 +155,8 @@ namespace FFDB
                 return false;
 
             Directory.Delete(Application.StartupPath + "\\" + dbName, true);
+            if (DataBase == dbName)
+                DataBase = null;
             return true;
         }
         public static DataTable ListDB()
@@ -218,7 +220,7 @@ namespace FFDB
         }
         public static bool CreateTable(string tblName, string dbName, string fields)
         {
-            if (File.Exists(Application.StartupPath + @"\" + dbName + @"\" +
+            if (dbName == null || File.Exists(Application.StartupPath + @"\" + dbName + @"\" +
                 tblName + ".fdb"))
                 return false;
 
@@ -228,7 +230,7 @@ namespace FFDB
         }
         public static bool DropTable(string tblName, string dbName)
         {
-            if (!File.Exists(Application.StartupPath + @"\" + dbName + @"\" +
+            if (dbName == null || !File.Exists(Application.StartupPath + @"\" + dbName + @"\" +
                 tblName + ".fdb"))
                 return false;
 
@@ -238,7 +240,7 @@ namespace FFDB
         }
         public static bool DeleteRecord(string tblName, string dbName, string cField = null, string cValue = null)
         {
-            if (!File.Exists(Application.StartupPath + @"\" + dbName + @"\" +
+            if (dbName == null || !File.Exists(Application.StartupPath + @"\" + dbName + @"\" +
                 tblName + ".fdb"))
                 return false;
 
@@ -288,7 +290,7 @@ namespace FFDB
         public static bool InsertRecord(string tblName, string dbName, string values, string fields)
         {
             string path = Application.StartupPath + @"\" + dbName + @"\" + tblName + ".fdb";
-            if (!File.Exists(path))
+            if (dbName == null || !File.Exists(path))
                 return false;
 
             string[] header = File.ReadAllLines(path)[0].Split(new char[] { '├', '┤', '│' },
@@ -299,7 +301,7 @@ namespace FFDB
         public static bool UpdateRecord(string tblName, string dbName, string values, string fields, string cField, string cValue)
         {
             string path = Application.StartupPath + @"\" + dbName + @"\" + tblName;
-            if (!File.Exists(path + ".fdb"))
+            if (dbName == null || !File.Exists(path + ".fdb"))
                 return false;
 
             string[] lines = File.ReadAllLines(path + ".fdb");
@@ -334,7 +336,7 @@ namespace FFDB
         }
         public static DataTable SelectRecord(string tblName, string dbName)
         {
-            if (!File.Exists(Application.StartupPath + @"\" + dbName + @"\" +
+            if (dbName == null || !File.Exists(Application.StartupPath + @"\" + dbName + @"\" +
                 tblName + ".fdb"))
                 return null;
 

@@ -1,4 +1,6 @@
+using System;
 using System.Data;
+using System.IO;
 using Xunit;
 
 namespace FFDB
@@ -37,6 +39,7 @@ namespace FFDB
             Assert.Equal(true, Q("USE tdb1"));
             Assert.Equal("tdb1", clsFFDB.DataBase);
             Assert.Equal(true, Q("DROP DATABASE tdb1"));
+            Assert.Equal(false, Q("CREATE TABLE t (a)"));
             Assert.Equal(false, Q("DROP DATABASE tdb1"));
             Assert.DoesNotContain("tdb1;", Rows(Q("LIST DATABASES")));
         }
@@ -57,6 +60,18 @@ namespace FFDB
             Assert.Equal(false, Q("DROP TABLE t"));
             Assert.Equal("", Rows(Q("LIST TABLES")));
             Q("DROP DATABASE tdb2");
+
+            // With no database in use, a table in the program's own folder is left alone.
+            string appTable = AppDomain.CurrentDomain.BaseDirectory + "t.fdb";
+            File.WriteAllText(appTable, "├a┤");
+            clsFFDB.DataBase = null;
+            Assert.Equal(false, Q("INSERT INTO t VALUES (1)"));
+            Assert.Equal(false, Q("UPDATE t SET VALUES (2)"));
+            Assert.Equal(false, Q("DELETE FROM t"));
+            Assert.Null(Q("SELECT * FROM t"));
+            Assert.Equal(false, Q("DROP TABLE t"));
+            Assert.Equal("├a┤", File.ReadAllText(appTable));
+            File.Delete(appTable);
         }
 
         [Fact]
@@ -64,7 +79,7 @@ namespace FFDB
         {
             Fill("tdb3");
             Assert.Equal("1,Ali Veli,20;2,Ayse,;", Rows(Q("SELECT * FROM t")));
-            Assert.Equal("Ayse,;", Rows(Q("SELECT b,c FROM t WHERE a='2'")));
+            Assert.Equal("Ali Veli,20;", Rows(Q("SELECT b,c FROM t WHERE b='Ali Veli'")));
             Assert.Equal(false, Q("INSERT INTO none VALUES (1,2,3)"));
             Q("DROP DATABASE tdb3");
         }
@@ -73,8 +88,8 @@ namespace FFDB
         public void UpdateWithFieldsAndWhereChangesOnlyThoseAndWithoutChangesAll()
         {
             Fill("tdb4");
-            Assert.Equal(true, Q("UPDATE t SET (b,c) VALUES ('Can',30) WHERE a=2"));
-            Assert.Equal("1,Ali Veli,20;2,Can,30;", Rows(Q("SELECT * FROM t")));
+            Assert.Equal(true, Q("UPDATE t SET (b,c) VALUES ('Can Su',30) WHERE a=2"));
+            Assert.Equal("1,Ali Veli,20;2,Can Su,30;", Rows(Q("SELECT * FROM t")));
             Assert.Equal(true, Q("UPDATE t SET VALUES (5,'Su',40)"));
             Assert.Equal("5,Su,40;5,Su,40;", Rows(Q("SELECT * FROM t")));
             Assert.Equal(false, Q("UPDATE none SET VALUES (1,2,3)"));
@@ -85,7 +100,7 @@ namespace FFDB
         public void DeleteWithWhereAndAll()
         {
             Fill("tdb5");
-            Assert.Equal(true, Q("DELETE FROM t WHERE a=1"));
+            Assert.Equal(true, Q("DELETE FROM t WHERE b=Ali Veli"));
             Assert.Equal("2,Ayse,;", Rows(Q("SELECT * FROM t")));
             Assert.Equal(true, Q("DELETE FROM t"));
             Assert.Equal("", Rows(Q("SELECT * FROM t")));
