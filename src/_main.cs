@@ -73,16 +73,15 @@ namespace FFDB
                         Split(new char[] { '(', ',', ')', '\'' });
                     if (query.LastIndexOf("WHERE") > -1) // ***WHERE***
                     {
+                        string[] uTarget = query.Substring(query.LastIndexOf("WHERE") + 6).Split('=');
                         if (commands[4] == "VALUES")
                         {
-                            string[] uTarget = query.Substring(query.LastIndexOf("WHERE") + 6).Split('=');
                             string[] uFields = commands[3].Split(new char[] { '(', ',', ')' }, StringSplitOptions.RemoveEmptyEntries);
                             SonuÇ = UpdateRecord(commands[1], DataBase, StringArrayToString(uValues),
                                 StringArrayToString(uFields), uTarget[0], uTarget[1]);
                         }
                         else
                         {
-                            string[] uTarget = query.Substring(query.LastIndexOf("WHERE") + 6).Split('=');
                             SonuÇ = UpdateRecord(commands[1], DataBase, StringArrayToString(uValues),
                                 null, uTarget[0], uTarget[1]);
                         }
